@@ -79,6 +79,20 @@ namespace LandeLio
             }
         }
 
+        /// <summary>
+        /// The distinct session parts of the "hostaccess.session.name" keys, in file order.
+        /// </summary>
+        public string[] Sessions
+        {
+            get
+            {
+                return _lines.Where(x => x.Key != null)
+                    .Select(x => x.Key.Split('.'))
+                    .Where(x => x.Length > 2 && x[0].Equals("hostaccess"))
+                    .Select(x => x[1]).Distinct().ToArray();
+            }
+        }
+
         private QikProperties() { }
 
         public static QikProperties Load(string path)
