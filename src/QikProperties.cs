@@ -124,8 +124,8 @@ namespace LandeLio
                 else
                 {
                     // Every other line, blank ones included, becomes an entry. A blank line gets
-                    // an empty key, which ToString later leaves out, so blank lines are not kept
-                    // on save.
+                    // an empty key, which ToString writes as an empty line, so blank lines are
+                    // kept on save.
                     next.SetKeyAndValue(line);
                     _lines.Add(next);
                     // Only a key that is exactly "hostaccess" sets the default session. If the
@@ -147,10 +147,13 @@ namespace LandeLio
             var builder = new StringBuilder();
             foreach(QikPropertiesEntry line in _lines)
             {
-                // Every entry is followed by a newline. An entry with only comments already ends
-                // with a newline, so it adds one extra blank line.
+                // An entry without a key (the trailing comments, or a type that matched no key)
+                // already ends with its comments' newline, so it gets no extra one.
                 builder.Append(line);
-                builder.Append(System.Environment.NewLine);
+                if (line.Key != null)
+                {
+                    builder.Append(System.Environment.NewLine);
+                }
             }
             return builder.ToString();
         }
@@ -179,6 +182,7 @@ namespace LandeLio
         {
             log.Debug("Selecting Entries");
             CreateKeys();
+            _driver = _primaryHost = _sabservHost = _sabservURL = _lineIata = _profileName = null;
             foreach (QikPropertiesEntry entry in _lines)
             {
                 string type;

@@ -61,11 +61,13 @@ namespace LandeLio
         public static DialogResult ShowSelectionDialog(IWin32Window owner,
             string[] selection)
         {
-            SessionSelection sessions = new SessionSelection();
-            sessions.lstBoxSelection.Items.AddRange(selection);
-            // ShowDialog blocks until the dialog closes. The form is not disposed here.
-            sessions.ShowDialog(owner);
-            return sessions.returnValue;
+            using (SessionSelection sessions = new SessionSelection())
+            {
+                sessions.lstBoxSelection.Items.AddRange(selection);
+                // ShowDialog blocks until the dialog closes. The form is disposed when it returns.
+                sessions.ShowDialog(owner);
+                return sessions.returnValue;
+            }
 
         }
 

@@ -11,6 +11,7 @@ namespace LandeLio
         const string Settings =
             "# host sessions\n" +
             "hostaccess=A\n" +
+            "\n" +
             "hostaccess.A.commlink.JSAPI.SABREDriver=drvA\n" +
             "# session B\n" +
             "hostaccess.B.commlink.JSAPI.SABREDriver=drvB\n" +
@@ -38,7 +39,7 @@ namespace LandeLio
 
         string[] SavedLines()
         {
-            return File.ReadAllLines(_path).Where(x => x != "").ToArray();
+            return File.ReadAllLines(_path);
         }
 
         /// <summary>
@@ -81,6 +82,7 @@ namespace LandeLio
             Assert.Equal(new[] {
                 "# host sessions",
                 "hostaccess=A",
+                "",
                 "hostaccess.A.commlink.JSAPI.SABREDriver=drvA",
                 "# session B",
                 "#---H>hostaccess.B.commlink.JSAPI.SABREDriver=drvB",
@@ -88,13 +90,18 @@ namespace LandeLio
                 "hostaccess.B.commlink.JSAPI.SABSERVURL=http://b/?x=1",
                 "hostaccess.A.commlink.JSAPI.lineIATA=AA",
                 "# end" }, SavedLines());
+
+            QikProperties file = QikProperties.Load(_path);
+            file.HostSession = "A";
+            file.HostSession = "B";
+            Assert.Null(file.LineIata);
         }
 
         [Fact]
         public void MissingSettingIsAppendedAndUnknownTypeWritesNothing()
         {
             Assert.Equal(0, Run("B", null, "LineIata=BB", "Unknown=1"));
-            Assert.Equal(Settings.Split('\n').Where(x => x != "").Concat(new[] {
+            Assert.Equal(Settings.TrimEnd('\n').Split('\n').Concat(new[] {
                 "hostaccess.B.commlink.JSAPI.lineIATA=BB" }), SavedLines());
         }
 
