@@ -188,7 +188,7 @@ namespace LandeLio
                 string type;
                 // Key comparison is exact and case-sensitive. If a key appears more than once, the
                 // later line replaces the earlier selection.
-                if(entry.Key != null && _Keys.TryGetValue(entry.Key.ToString(), out type))
+                if(entry.Key != null && _Keys.TryGetValue(entry.Key, out type))
                 {
                     DirectAccessProperty(type, entry);
                 }
